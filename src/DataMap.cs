@@ -1,6 +1,3 @@
-using MIVELIA.DrView.BFW.Core;
-using MIVELIA.DrView.BFW.Utils;
-using MIVELIA.DrView.BFW.Utils.Overrides;
 using System.ComponentModel;
 using System.Windows;
 

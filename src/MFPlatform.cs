@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Collections;
 using System.Configuration;
 using MIVELIA.DrView.BFW.Mainframe.Core.Properties;
-using MIVELIA.DrView.BFW.Mainframe.Core.MFEnumeration;
+using static MIVELIA.DrView.BFW.Mainframe.Core.MFEnumeration;
 
 namespace MIVELIA.DrView.BFW.Mainframe.Core
 {

@@ -190,7 +190,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                 string paramInfo = string.Format("name={0}, args={1}", name, args);
                 throw new ApplicationException(Resources.MF_EXCEPTION_MSG + MFPlatform.GetMessage("DRV-BFWUI-99000", paramInfo));
             }
-            MFPlatform.WriteLogId(MFEnumeration.LogCategory.EventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42000", null, name);
+            MFPlatform.WriteLogId(MFEnumeration.LogCategory.FrameEventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42000", null, name);
             object result = null;
             try
             {
@@ -205,7 +205,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                 // ハンドルされなかったexceptionはapplicationに任せる
                 throw new ApplicationException(Resources.MF_EXCEPTION_MSG, ex);
             }
-            MFPlatform.WriteLogId(MFEnumeration.LogCategory.EventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42001", null, name);
+            MFPlatform.WriteLogId(MFEnumeration.LogCategory.FrameEventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42001", null, name);
             return result;
         }
 
@@ -287,7 +287,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                 {
                     // インスタンスを生成する。
                     instance = Activator.CreateInstance(result);
-                    MFPlatform.WriteLogId(MFEnumeration.LogCategory.EventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42005", null, result.Name);
+                    MFPlatform.WriteLogId(MFEnumeration.LogCategory.FrameEventLog, System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-42005", null, result.Name);
 
                     // 生成したインスタンスを格納する。
                     // MAX_INSTANCELIST件以上になったら末尾のインスタンスを消す

@@ -133,7 +133,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                     throw new ApplicationException(Resources.MF_EXCEPTION_MSG, excep);
                 }
             }
-            MFPlatform.WriteLogId(MFEnumeration.LogCategory.DebugLog, TraceEventType.Information, "DRV-BFWUI-41001");
+            MFPlatform.WriteLogId(MFEnumeration.LogCategory.DebugLog, TraceEventType.Information, "DRV-BFWUI-41001", null);
         }
 
         /// <summary>
