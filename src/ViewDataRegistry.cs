@@ -707,7 +707,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     // 初期に定義されたキーはビューデータテンプレートで定義されているので、
                     // Clear時にも再度生成するものとする。
                     types.Clear();
-                    base.Clear();
+                    ((Dictionary<string, object>)this).Clear();
 
                     if (!RegistryUtility.IsEmptyKey(templateFile))
                     {
