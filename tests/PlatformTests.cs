@@ -45,12 +45,17 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
             }
         }
 
+        /// <summary>The built example, beside this test assembly's own output folder.</summary>
+        internal static string ExamplePath()
+        {
+            DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
+            return Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "example", "bin", output.Parent.Name, output.Name, "Example.exe");
+        }
+
         /// <summary>Runs the built example under mono and returns its exit code, stdout and stderr.</summary>
         internal static string[] RunExample(string args)
         {
-            DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
-            string exe = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "example", "bin", output.Parent.Name, output.Name, "Example.exe");
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + ExamplePath() + "\" " + args);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
