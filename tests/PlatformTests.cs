@@ -61,10 +61,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
             info.RedirectStandardError = true;
             using (Process process = Process.Start(info))
             {
-                string stderr = process.StandardError.ReadToEndAsync().Result;
+                System.Threading.Tasks.Task<string> stderr = process.StandardError.ReadToEndAsync();
                 string stdout = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                return new[] { process.ExitCode.ToString(), stdout, stderr };
+                return new[] { process.ExitCode.ToString(), stdout, stderr.Result };
             }
         }
 
