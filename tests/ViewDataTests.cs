@@ -37,11 +37,16 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
 
         public ViewDataTests()
         {
+            RemoveTemplates();
+            top.Clear();
+        }
+
+        private void RemoveTemplates()
+        {
             foreach (string key in top.RegistryKeys.ToList())
             {
                 top.RemoveRegistry(key);
             }
-            top.Clear();
         }
 
         private static string Template(string name, string contents, string relations = "", string data = "<data backup=\"true\">")
@@ -149,7 +154,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
             string[] relations = { Relation("Nope", "S.Name"), Relation("Name", "Missing.Name"), Relation("Name", "S.Nope"), Relation("Name", "S.Age") };
             foreach (string relation in relations)
             {
-                foreach (string key in top.RegistryKeys.ToList()) top.RemoveRegistry(key);
+                RemoveTemplates();
                 top.SetViewDataTemplate(Template("S", PATIENT));
                 top.SetViewDataTemplate(Template("T", PATIENT, relation));
                 Assert.Throws<ApplicationException>(() => top.CreateRelations());
