@@ -45,13 +45,12 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
         [Fact]
         public void TypesResolveFromEachSourceAndAreCheckedExactly()
         {
-            string example = new FileInfo(PlatformTests.ExamplePath()).FullName;
             Assert.Equal(typeof(int), RegistryUtility.GetType(null, "System.Int32"));
             Assert.Equal(typeof(Note), RegistryUtility.GetType("MainframeCore.Tests.dll", typeof(Note).FullName));
             Assert.Equal(typeof(XmlDocument), RegistryUtility.GetType(typeof(XmlDocument).Assembly.FullName, "System.Xml.XmlDocument"));
             RegistryUtility.RegistReferencedAssembly(typeof(Registry).Assembly);
             Assert.Equal("System.Drawing.Point", RegistryUtility.GetType("System.Drawing.dll", "System.Drawing.Point").FullName);
-            Assert.Equal("Example.ConsoleLogger", RegistryUtility.GetType(example, "Example.ConsoleLogger").FullName);
+            Assert.Equal("Example.ConsoleLogger", RegistryUtility.GetType(PlatformTests.ExamplePath(), "Example.ConsoleLogger").FullName);
             Assert.Throws<FileNotFoundException>(() => RegistryUtility.GetType("NoSuchAssembly.dll", "X"));
 
             Assert.True(RegistryUtility.CheckType(null, typeof(int)));
