@@ -678,8 +678,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		public Registry(SerializationInfo info, StreamingContext contect)
 		{
 			// Items are restored before children, and keys are used as stored, already
-			// upper-cased. This constructor does not run field initializers for the lock or the
-			// backup helper, only those declared with the fields.
+			// upper-cased. The backup helper is created here as in the default constructor.
+			bakup = new RegistryBackup(this);
 			try
 			{
 				List<string> itemKeys = info.GetValue(INFO_ITEMS_KEYS, typeof(List<string>)) as List<string>;

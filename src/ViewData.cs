@@ -215,14 +215,15 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                  if (value == null)
                  {
                      // The string type may have no parameterless constructor, so a null string is
-                     // stored as an empty string. Other declared types need one.
+                     // stored as an empty string, and a null array as an empty array. Other
+                     // declared types need one.
                      if (_type.Equals( RegistryUtility.CLASS_TYPE_STRING))
                      {
                          value = String.Empty;
                      }
                      else
                      {
-                         value = Activator.CreateInstance(_type);
+                         value = _type.IsArray ? Array.CreateInstance(_type.GetElementType(), 0) : Activator.CreateInstance(_type);
                      }
                  }
                  return RegistryUtility.Serialize(value);
@@ -312,9 +313,9 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     Assembly assembly = Assembly.LoadFrom(assemblyName);
                     _type = assembly.GetType(type);
                 }
-                // Every declared type must have a public parameterless constructor, since its
-                // default value is created here.
-                _value = Activator.CreateInstance(_type);
+                // Every declared type other than an array, which starts empty, must have a public
+                // parameterless constructor, since its default value is created here.
+                _value = _type.IsArray ? Array.CreateInstance(_type.GetElementType(), 0) : Activator.CreateInstance(_type);
 
 
                 if (_value is INotifyPropertyChanged)

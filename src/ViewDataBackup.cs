@@ -152,9 +152,9 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 }
                 else
                 {
-                    // A declared type without a parameterless constructor throws here, and that
-                    // fails the whole backup.
-                    value = Activator.CreateInstance(vd.Types[key]);
+                    // An array type becomes an empty array. Any other declared type without a
+                    // parameterless constructor throws here, and that fails the whole backup.
+                    value = vd.Types[key].IsArray ? Array.CreateInstance(vd.Types[key].GetElementType(), 0) : Activator.CreateInstance(vd.Types[key]);
                 }
             }
             //シリアライズ

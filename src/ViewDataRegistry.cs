@@ -563,9 +563,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 {
                     throw new ApplicationException(string.Format(ERR_MSG_XMLNODE_TO_VIEWDATA, key));
                 }
-                // The class needs a public parameterless constructor. Its property changes are
-                // subscribed so that a nested change also copies the item to its relations.
-                object obj = System.Activator.CreateInstance(type);
+                // The class needs a public parameterless constructor; an array type starts as an
+                // empty array. Its property changes are subscribed so that a nested change also
+                // copies the item to its relations.
+                object obj = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : System.Activator.CreateInstance(type);
                 if (obj is INotifyPropertyChanged)
                 {
                     INotifyPropertyChanged npc = (INotifyPropertyChanged)obj;

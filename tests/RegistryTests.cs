@@ -103,6 +103,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
             Assert.Equal("n", copy["name"]);
             Assert.Equal(3, copy["a.b.c"]);
             Assert.Equal(new[] { "A" }, copy.RegistryKeys.ToArray());
+            Assert.Equal(3, RegistryUtility.Deserialize(copy.GetSerializedData().GetRegistry("A.B")["C"] as Stream));
+            copy.SetSerializedData(reg.GetSerializedData());
         }
     }
 }

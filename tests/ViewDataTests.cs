@@ -183,6 +183,16 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
         }
 
         [Fact]
+        public void ArrayItemHoldingNullIsBackedUpAsAnEmptyArray()
+        {
+            top.SetViewDataTemplate(Template("Tags", "<contents key=\"List\" class=\"System.String[]\"/>"));
+            top["Tags.List"] = null;
+
+            top.SetSerializedData(top.GetSerializedData());
+            Assert.Equal(new string[0], top["Tags.List"]);
+        }
+
+        [Fact]
         public void RestoreRefusesUnknownKeysAndTypeMismatches()
         {
             top.SetViewDataTemplate(Template("Patient", PATIENT));
@@ -225,6 +235,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Tests
             Assert.Equal(0, restored.Value);
             restored.SetSerializedData(source.GetSerilizedData(), true);
             Assert.Equal(5, restored.Value);
+
+            ViewData tags = new ViewData("Main", Contents("tags", "System.String[]"));
+            tags.Value = null;
+            Assert.Equal(new string[0], RegistryUtility.Deserialize(tags.GetSerilizedData()));
         }
 
         [Fact]
