@@ -159,12 +159,11 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			get
 			{ 
+				// Waits at most 500 ms; on timeout the call throws before the try, so no lock
+				// that was never taken is released.
+				registryLock.AcquireReaderLock(500);
 				try
 				{
-					// Waits at most 500 ms; on timeout the call throws, and the finally block then
-					// releases a lock that was never taken.
-					registryLock.AcquireReaderLock(500);
-
 					if (RegistryUtility.IsEmptyKey(keyItem))
 					{
 						return null;
@@ -330,6 +329,11 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             try
             {
                 registryLock.AcquireWriterLock(1000);
+                // A registry that is not updatable refuses to be cleared, as other writes do.
+                if (!_isUpdatable)
+                {
+                    throw new ApplicationException(ERR_MSG_CLEAR);
+                }
                 // Children are detached, not cleared themselves, so code still holding a child
                 // reference keeps its contents.
                 registries.Clear();

@@ -140,10 +140,14 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             {
                 try
                 {
+                    int mergedCount = targetResources.MergedDictionaries.Count;
                     ApplyTheme(xamlFileName);
-                    // Assumes ApplyTheme just appended; when a file yields no ResourceDictionary
-                    // this records whatever dictionary is last in the list instead.
-                    stopThemeUIs.Add(targetResources.MergedDictionaries[targetResources.MergedDictionaries.Count - 1]);
+                    // Only a dictionary that ApplyTheme appended is recorded; a file that yields no
+                    // ResourceDictionary adds nothing.
+                    if (mergedCount < targetResources.MergedDictionaries.Count)
+                    {
+                        stopThemeUIs.Add(targetResources.MergedDictionaries[targetResources.MergedDictionaries.Count - 1]);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -230,8 +234,11 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         private string ReplacePath(string file)
         {
             string dir_path = Path.GetDirectoryName(file);
-            StreamReader sr = new StreamReader(file, System.Text.Encoding.Default);
-            string resource_dic = sr.ReadToEnd();
+            string resource_dic;
+            using (StreamReader sr = new StreamReader(file, System.Text.Encoding.Default))
+            {
+                resource_dic = sr.ReadToEnd();
+            }
             // Each occurrence of $IMGDIR$ becomes the XAML file's own folder, so themes can
             // reference images beside them by absolute path.
             resource_dic = resource_dic.Replace(RELATIVE_PATH, dir_path);

@@ -120,13 +120,14 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             DirectoryInfo dirInfo = new DirectoryInfo(dirPath);
 
             // The extension is checked again because the pattern match can also return longer
-            // extensions, so "*.xml" keeps only files whose extension is exactly ".xml".
+            // extensions, so "*.xml" keeps only files whose extension is exactly ".xml", in any
+            // letter case, as on Windows the pattern match itself ignores case.
             FileInfo[] extFileInfo = dirInfo.GetFiles(pattern, search);
             // ファイルアイテムリストに格納
             foreach (FileInfo fileInfo in extFileInfo)
             {
                 // 拡張子が検索条件のそれと同じならリストに格納
-                if (Path.GetExtension(fileInfo.FullName).Equals(Path.GetExtension(pattern)))
+                if (Path.GetExtension(fileInfo.FullName).Equals(Path.GetExtension(pattern), StringComparison.OrdinalIgnoreCase))
                 {
                     fileList.Add(fileInfo);
                 }

@@ -97,10 +97,14 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     // 変更しようとしている値がnull である場合nullを設定して終了
                     if (value == null)
                     {
-                        // Clearing to null does not notify related values, and a PropertyChanged
-                        // handler on the old value stays attached.
+                        // Clearing to null does not notify related values; the old value stops
+                        // reporting its changes to this item.
                         if (_value != null)
                         {
+                            if (_value is INotifyPropertyChanged)
+                            {
+                                ((INotifyPropertyChanged)_value).PropertyChanged -= notify_PropertyChanged;
+                            }
                             _value = null;
                         }
                         return;
@@ -120,6 +124,11 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     }
 
                     // 値を変更する
+                    // The replaced value stops reporting its changes to this item.
+                    if (_value is INotifyPropertyChanged)
+                    {
+                        ((INotifyPropertyChanged)_value).PropertyChanged -= notify_PropertyChanged;
+                    }
                     _value = value;
 
 
@@ -129,8 +138,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                         changed(_value);
                     }
 
-                    // The handler is added on every new value and is never removed from a value
-                    // that is replaced.
+                    // The handler is added on every new value and removed again when it is
+                    // replaced by another value.
                     if (value is INotifyPropertyChanged)
                     {
                         INotifyPropertyChanged notify = value as INotifyPropertyChanged;

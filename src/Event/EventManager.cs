@@ -222,10 +222,17 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
             System.Reflection.MethodInfo method = null;
 
             Type classType = null;
+            Object instance = null;
             try
             {
                 // インスタンスを生成し、Typeを得る
-                classType = GetClassType(nameType);
+                // The instance is read from the front of the list under the list's lock, so another
+                // thread cannot reorder the list between GetClassType and this read.
+                lock (instanceList.SyncRoot)
+                {
+                    classType = GetClassType(nameType);
+                    instance = instanceList[0];
+                }
             }
             catch (Exception ex)
             {
@@ -248,10 +255,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
             // メソッドを実行する。
             try
             {
-                // GetClassType has just moved the instance for this class to index 0, so element 0
-                // is the receiver. This relies on nothing else changing the list between that call
-                // and this one.
-                result = method.Invoke(instanceList[0], args);
+                result = method.Invoke(instance, args);
             }
             catch (Exception ex)
             {
