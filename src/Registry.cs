@@ -31,7 +31,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		/// <summary>
 		/// 子のレジストリキーの配列を識別する文字列
 		/// </summary> 
-		private const string INFO_REGISREIES_KEYS = "REGISTRIES_KEYS";
+		private const string INFO_REGISTRIES_KEYS = "REGISTRIES_KEYS";
 
 		/// <summary>
 		/// レジストリキー不正時のエラーメッセージ
@@ -161,7 +161,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			{ 
 				// Waits at most 500 ms; on timeout the call throws before the try, so no lock
 				// that was never taken is released.
-				registryLock.AcquireReaderLock(500);
+				registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 				try
 				{
 					if (RegistryUtility.IsEmptyKey(keyItem))
@@ -200,7 +200,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 				{
 					// The whole recursive descent runs under this registry's writer lock, and each
 					// child also takes its own lock on the way down.
-					registryLock.AcquireWriterLock(1000);
+					registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
 					// キーの妥当性を確認
 					string errMsg = CheckBeforeMethod(keyItem, KeyType.Item);
 					if (errMsg != null)
@@ -243,7 +243,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 // キーの妥当性を確認
                 string errMsg = CheckBeforeMethod(keyItem, KeyType.Item);
                 if (errMsg != null)
@@ -288,7 +288,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			try
 			{
-				registryLock.AcquireWriterLock(1000);
+				registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
 				// The updatable check runs before the key check, so a locked registry throws even
 				// for an empty key.
 				if (!_isUpdatable)
@@ -328,7 +328,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 // A registry that is not updatable refuses to be cleared, as other writes do.
                 if (!_isUpdatable)
                 {
@@ -359,7 +359,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			{
 				try
 				{
-					registryLock.AcquireReaderLock(500);
+					registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 					return _isUpdatable;
 				}
 				finally
@@ -371,7 +371,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			{
 				try
 				{
-					registryLock.AcquireWriterLock(1000);
+					registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
 					// Only this level changes; existing children keep their own flag, and only
 					// children created later by AddNewChildRegistry copy it.
 					this._isUpdatable = value;
@@ -392,7 +392,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			{
 				try
 				{
-					registryLock.AcquireReaderLock(500);
+					registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 					// The returned collection is a live view that is read after the lock is
 					// released, so enumerating it while another thread changes children is not
 					// covered by this lock.
@@ -413,7 +413,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			{
 				try
 				{
-					registryLock.AcquireReaderLock(500);
+					registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 					return registries.Count;
 				}
 				finally
@@ -437,7 +437,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 // キーの妥当性を確認
                 string errMsg = CheckBeforeMethod(key, KeyType.Registry);
                 if (errMsg != null)
@@ -484,7 +484,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			try
 			{
-				registryLock.AcquireWriterLock(1000);
+				registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 if (!_isUpdatable)
                 {
                     throw new ApplicationException(string.Format(ERR_MSG_UNUPDATABLE_REGISTRY, key));
@@ -523,7 +523,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			try
 			{
-				registryLock.AcquireReaderLock(500);
+				registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 				if (RegistryUtility.IsEmptyKey(key))
 				{
 					return null;
@@ -622,16 +622,16 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			// Callers have already upper-cased the key, so upper-casing again here only matters
 			// for callers that did not.
 			key = key.ToUpper();
-			bool passed = false;
+			bool created = false;
 			if (!registries.ContainsKey(key))
 			{
 				Registry child = new Registry();
 				// 保持してるレジストリの書き込み状態に追随
 				child.IsUpdatable = _isUpdatable;
 				registries.Add(key, child);
-				passed = true;
+				created = true;
 			}
-			return passed;
+			return created;
 		}
 
 		#region "シリアライズ"
@@ -646,25 +646,23 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			try
 			{
-				List<string> registoryKeys = new List<String>();
-				foreach (string registories_Key in registries.Keys)
+				List<string> registryKeys = new List<String>();
+				foreach (string registryKey in registries.Keys)
 				{
-					string registory_Key = registories_Key;
-					registoryKeys.Add(registory_Key);
+					registryKeys.Add(registryKey);
 					// Each child is stored under "REG_" plus its key, and the key list is stored
 					// on its own so the deserializing constructor can find each entry.
-					info.AddValue(INFO_REG_HEAD +  registory_Key, registries[registory_Key], typeof(Registry));
+					info.AddValue(INFO_REG_HEAD +  registryKey, registries[registryKey], typeof(Registry));
 				}	
-				info.AddValue(INFO_REGISREIES_KEYS, registoryKeys, typeof(List<string>));
+				info.AddValue(INFO_REGISTRIES_KEYS, registryKeys, typeof(List<string>));
 
 				List<string> itemKeys = new List<string>();
-				foreach (string items_Key in this.Keys)
+				foreach (string itemKey in this.Keys)
 				{
-					string item_Key = items_Key;
-					itemKeys.Add(item_Key);
+					itemKeys.Add(itemKey);
 					// Items use the "ITEM_" prefix, so an item and a child registry with the same
 					// key do not collide in the serialization info.
-					info.AddValue(INFO_ITEM_HEAD +  item_Key, base[item_Key], RegistryUtility.CLASS_TYPE_OBJECT);
+					info.AddValue(INFO_ITEM_HEAD +  itemKey, base[itemKey], RegistryUtility.CLASS_TYPE_OBJECT);
 				}	
 				info.AddValue(INFO_ITEMS_KEYS, itemKeys, typeof(List<string>));
 			}
@@ -678,8 +676,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 	    /// DeSerializeが要求されたら呼び出されるメソッド
 	    /// </summary>
 		/// <param name="info">DeSerialize化する情報</param>
-		/// <param name="contect">DeSerialize元コンテキスト</param>
-		public Registry(SerializationInfo info, StreamingContext contect)
+		/// <param name="context">DeSerialize元コンテキスト</param>
+		public Registry(SerializationInfo info, StreamingContext context)
 		{
 			// Items are restored before children, and keys are used as stored, already
 			// upper-cased. The backup helper is created here as in the default constructor.
@@ -692,10 +690,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 					base.Add(itemKeys[i], info.GetValue(INFO_ITEM_HEAD + itemKeys[i], RegistryUtility.CLASS_TYPE_OBJECT));
 				}
 
-				List<string> registoryKeys = info.GetValue(INFO_REGISREIES_KEYS, typeof(List<string>)) as List<string>;
-				for (int i = 0; i < registoryKeys.Count; i++)
+				List<string> registryKeys = info.GetValue(INFO_REGISTRIES_KEYS, typeof(List<string>)) as List<string>;
+				for (int i = 0; i < registryKeys.Count; i++)
 				{
-					registries.Add(registoryKeys[i], info.GetValue(INFO_REG_HEAD + registoryKeys[i], RegistryUtility.CLASS_TYPE_OBJECT) as Registry);
+					registries.Add(registryKeys[i], info.GetValue(INFO_REG_HEAD + registryKeys[i], RegistryUtility.CLASS_TYPE_OBJECT) as Registry);
 				}
 			}
 			catch (Exception e)
@@ -712,7 +710,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 		{
 			try
 			{
-				registryLock.AcquireReaderLock(500);
+				registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
 
 				return bakup.GetSerializedData();
 			}
@@ -736,7 +734,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
 			}
 			try
 			{
-				registryLock.AcquireWriterLock(1000);
+				registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
 				// Children are merged recursively first, creating any missing ones, and then this
 				// level's own data is handed to the backup helper.
 				foreach(String key in serial.RegistryKeys)

@@ -89,41 +89,39 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             Registry ret = new Registry();
             foreach (string key in registry.RegistryKeys)
             {
-                string regKey = key;
-                Registry reg = registry.GetRegistry(regKey);
+                Registry reg = registry.GetRegistry(key);
                 Registry serial = reg.GetSerializedData();
                 // A child that yields neither values nor child registries is left out, so empty
                 // branches vanish from the backup.
                 if (0 < serial.Count || 0 < serial.RegistryCount)
                 {
-                    ret.AddRegistry(regKey, serial);
+                    ret.AddRegistry(key, serial);
                 }
             }
             foreach (string key in registry.Keys)
             {
-                string regKey = key;
                 Stream stream = null;
 
                 // A null value skips serialization and is still added with a null stream, so the
                 // key survives and restores as null.
-                if (registry[regKey] != null)
+                if (registry[key] != null)
                 {
                     try
                     {
-                        stream = RegistryUtility.Serialize(registry[regKey]);
+                        stream = RegistryUtility.Serialize(registry[key]);
                     }
                     catch (SerializationException excep)
                     {
                         System.Collections.Generic.Dictionary<string, object> dic = new System.Collections.Generic.Dictionary<string, object>();
                         dic[Resources.LOG_EXTEND] = excep;
-                        string msg = string.Format(WRN_MSG_SERIALIZE_FAILED, regKey);
+                        string msg = string.Format(WRN_MSG_SERIALIZE_FAILED, key);
                         MFPlatform.WriteLog(MFEnumeration.LogCategory.FrameEventLog, System.Diagnostics.TraceEventType.Warning, msg, dic);
                         // A value that cannot be serialized is logged as a warning and its key is
                         // left out of the backup entirely; the rest of the save goes on.
                         continue;
                     }
                 }
-                ret.Add(regKey, stream);
+                ret.Add(key, stream);
             }
             return ret;
         }

@@ -131,8 +131,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         public static object Deserialize(Stream source)
         {
             source.Seek(0, SeekOrigin.Begin);
-            object tartget = binFormat.Deserialize(source);
-            return tartget;
+            object target = binFormat.Deserialize(source);
+            return target;
         }
 
         public static Hashtable XmlNodeToAttributes(XmlNode node)
@@ -210,7 +210,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 #region from referenced plugins
                 if (cont == null)
                 {
-                    cont = GetTypeReferecedPlugin(asm, cls);
+                    cont = GetTypeReferencedPlugin(asm, cls);
                 }
                 #endregion from referenced plugins
 
@@ -284,7 +284,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         /// <param name="asm"></param>
         /// <param name="cls"></param>
         /// <returns></returns>
-        private static Type GetTypeReferecedPlugin(string asm, string cls)
+        private static Type GetTypeReferencedPlugin(string asm, string cls)
         {
             Type cont = null;
 

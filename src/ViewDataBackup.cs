@@ -101,15 +101,14 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 foreach (string key in vd.RegistryKeys)
                 {
                     // レジストリ
-                    string regKey = key;
-                    // Every child must be a ViewDataRegistry; any other type fails the cast and
-                    // aborts the backup through the catch below.
-                    ViewDataRegistry reg = vd.GetRegistry(key) as ViewDataRegistry;
+                    // Every child must be a ViewDataRegistry; any other type fails the cast in
+                    // GetRegistry and aborts the backup through the catch below.
+                    ViewDataRegistry reg = vd.GetRegistry(key);
                     Registry serial = reg.GetSerializedData();
                     // A child that yields nothing is left out of the backup.
                     if (0 < serial.Count || 0 < serial.RegistryCount)
                     {
-                        ret.AddRegistry(regKey, serial);
+                        ret.AddRegistry(key, serial);
                     }
                 }
                 
@@ -117,11 +116,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 foreach (string key in vd.Keys)
                 {
                     // シリアル化処理
-                    string regKey = key;
-                    Stream stream = SerializeViewData(regKey);
+                    Stream stream = SerializeViewData(key);
                     // Items that cannot be serialized come back as null and are left out; unlike
                     // RegistryBackup, a null item is still saved.
-                    if (stream != null) ret.Add(regKey, stream);
+                    if (stream != null) ret.Add(key, stream);
                 }
                 return ret;
             }
@@ -185,7 +183,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 // key the view data does not define fails the restore.
                 foreach (string key in serial.RegistryKeys)
                 {
-                    ViewDataRegistry data = vd.GetRegistry(key) as ViewDataRegistry;
+                    ViewDataRegistry data = vd.GetRegistry(key);
                     if (data != null)
                     {
                         data.Restore(serial.GetRegistry(key), check);

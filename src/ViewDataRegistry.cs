@@ -224,7 +224,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             {
                 try
                 {
-                    registryLock.AcquireWriterLock(1000);
+                    registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                     string errMsg = CheckBeforeMethod(keyItem, KeyType.Item);
                     if (errMsg != null)
                     {
@@ -278,7 +278,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             {
                 try
                 {
-                    registryLock.AcquireReaderLock(500);
+                    registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
                     return _backupEnabled;
                 }
                 finally
@@ -290,7 +290,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             {
                 try
                 {
-                    registryLock.AcquireWriterLock(1000);
+                    registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                     _backupEnabled = value;
                 }
                 finally
@@ -395,7 +395,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireReaderLock(500);
+                registryLock.AcquireReaderLock(RegistryUtility.TIMEOUT_READ);
                 // Serializing only reads, so a reader lock is taken. Restoring writes and takes
                 // the writer lock.
                 return backup.GetSerializedData();
@@ -435,7 +435,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 backup.Restore(serial, check);
             }
             finally
@@ -453,7 +453,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
 
                 if (RegistryUtility.IsEmptyKey(fileName))
                 {
@@ -488,7 +488,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(templateFile);
 
@@ -496,8 +496,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 // required and must parse as a bool, for example "true" or "False". A missing
                 // element or attribute fails here and is wrapped below with the template file
                 // name.
-                XmlNodeList dataNodeLsit = xmlDoc.GetElementsByTagName(TAG_DATA);
-                XmlNode dataNode = dataNodeLsit.Item(0);
+                XmlNodeList dataNodeList = xmlDoc.GetElementsByTagName(TAG_DATA);
+                XmlNode dataNode = dataNodeList.Item(0);
 
                 // データ構成定義内容に応じたビューデータの構築を行う。
                 XmlAttribute attr = dataNode.Attributes[ATTR_BACKUP];
@@ -644,7 +644,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 relation.CreateRelations();
             }
             finally
@@ -660,7 +660,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 relation.CreateAllRelations();
             }
             finally
@@ -679,7 +679,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 relation.CreateRelationSource(source, target, targetType);
             }
             finally
@@ -695,11 +695,11 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             try
             {
-                registryLock.AcquireWriterLock(1000);
+                registryLock.AcquireWriterLock(RegistryUtility.TIMEOUT_WRITE);
                 // 子レジストリの値を削除する。
-                foreach (ViewDataRegistry children in registries.Values)
+                foreach (ViewDataRegistry child in registries.Values)
                 {
-                    children.Clear();
+                    child.Clear();
                 }
 
                 // 自身の値を削除する。
@@ -726,8 +726,8 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 // loop.
                 foreach (string key in keys)
                 {
-                    ViewDataRegistry children = registries[key] as ViewDataRegistry;
-                    if (children.Count == 0 && children.RegistryCount == 0)
+                    ViewDataRegistry child = registries[key] as ViewDataRegistry;
+                    if (child.Count == 0 && child.RegistryCount == 0)
                     {
                         registries.Remove(key);
                     }
