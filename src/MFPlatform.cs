@@ -80,13 +80,13 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             ConfigureArguments();
 
             //アプリケーション構成ファイルのCONFIGURATIONキーから起動引数のAPTキー優先で取得する。
-            string driveSpecFile = SystemRegistry[Utility.BuildUpKeyString("configuration.arguments", "APT")] as string;
+            string driveSpecFile = SystemRegistry[Utility.BuildUpKeyString(Utility.REGKEY_ARGS, Utility.ARGS_APT)] as string;
             // A command-line APT value wins; only when it is absent does the app-settings default
             // key supply the file, and the chosen value, possibly null, is stored under the
             // configuration key.
             if (driveSpecFile == null)
             {
-                driveSpecFile = SystemRegistry[Utility.BuildUpKeyString("configuration.appsettings", Resources.DEFAULT_APT)] as string;
+                driveSpecFile = SystemRegistry[Utility.BuildUpKeyString(Utility.REGKEY_APP, Resources.DEFAULT_APT)] as string;
             }
             SystemRegistry[Utility.BuildUpKeyString(Resources.CONFIGURATION, Resources.APT_NAME)] = driveSpecFile;
         }
@@ -105,15 +105,13 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 throw new ApplicationException(Resources.MF_EXCEPTION_MSG + ERR_MSG_ABSENCE_APPSETTINGS);
             }
 
-            string key;
             string registryKey;
             // Each app setting lands under "configuration.appsettings" plus its key, so a setting
             // named X is read back via BuildUpKeyString("configuration.appsettings", "X").
             foreach (string appKey in ConfigurationManager.AppSettings.AllKeys)
             {
-                key = appKey;
-                registryKey = Utility.BuildUpKeyString("configuration.appsettings", key);
-                SystemRegistry[registryKey] = config.AppSettings.Settings[key].Value;
+                registryKey = Utility.BuildUpKeyString(Utility.REGKEY_APP, appKey);
+                SystemRegistry[registryKey] = config.AppSettings.Settings[appKey].Value;
             }
         }
 
@@ -129,15 +127,15 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             // nothing is registered.
             for (int i = 1; i < args.Length; i++)
             {
-                if (args[i].StartsWith("-"))
+                if (args[i].StartsWith(Utility.ARGS_PREFIX))
                 {
                     string arg = args[i];
-                    string[] onePair = arg.Substring(1).Split('=');
+                    string[] onePair = arg.Substring(Utility.ARGS_PREFIX.Length).Split(Utility.ARGS_SEPARATOR);
                     // Exactly one '=' with a non-empty key and value is accepted: "-APT=a.xml"
                     // registers APT=a.xml, while "-APT=", "-=x" or "-A=b=c" throw.
                     if (onePair.Length == 2 && onePair[0].Length > 0 && onePair[1].Length > 0)
                     {
-                        string registryKey = Utility.BuildUpKeyString("configuration.arguments", onePair[0]);
+                        string registryKey = Utility.BuildUpKeyString(Utility.REGKEY_ARGS, onePair[0]);
                         SystemRegistry[registryKey] = onePair[1];
                         continue;
                     }
@@ -165,13 +163,13 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             if (autoRegistDir != null && autoRegistDir != string.Empty)
             {
                 string currentDir = System.AppDomain.CurrentDomain.BaseDirectory;
-                string autryRegistpath = currentDir + autoRegistDir;
-                System.AppDomain.CurrentDomain.AppendPrivatePath(autryRegistpath);
+                string autoRegistPath = currentDir + autoRegistDir;
+                System.AppDomain.CurrentDomain.AppendPrivatePath(autoRegistPath);
             }
         }
         #endregion
 
-        #region Platform,PlugIpluginfoo
+        #region Platform,PlugIn
         /// <summary>
         /// ログをログ出力へ送信する
         /// </summary>
