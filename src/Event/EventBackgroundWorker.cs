@@ -109,12 +109,12 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                 if (safetyEventQueue.Count > 0)
                 {
                     isBusy = true;
-                    EventInfo envinfo = safetyEventQueue.Dequeue() as EventInfo;
+                    EventInfo info = safetyEventQueue.Dequeue() as EventInfo;
                     // Handler exceptions are logged and swallowed so that one failing event does
                     // not stop the worker loop.
                     try
                     {
-                        OnForward(envinfo.registry, envinfo.paramMap);
+                        OnForward(info.registry, info.paramMap);
                     }
                     catch (Exception forwardEx)
                     {

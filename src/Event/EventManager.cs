@@ -95,17 +95,17 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         /// イベントを発生させます。
         /// </summary>
         /// <param name="eventID">発生させるイベントの識別子。</param>
-        /// <param name="class1">イベントの種類（レイヤー）。</param>
+        /// <param name="eventType">イベントの種類（レイヤー）。</param>
         /// <param name="sender">発生元。通常はmeilleurは小要素（MainWindow, AssemblyWindowなど）、SystemSmartは上位インスタンス（IChannelProcessなど）。</param>
         /// <param name="args">イベントの引数。BFWRoutedEventArgsでカバー。</param>
-        public void RaiseEvent(string eventID, MFEnumeration.EventType class1, object sender, RoutedEventArgs args)
+        public void RaiseEvent(string eventID, MFEnumeration.EventType eventType, object sender, RoutedEventArgs args)
         {
             // nullチェック
-            if (!EventManagerUtil.IsNullArgs(eventID, sender, args))
+            if (!EventManagerUtil.IsNotNullArgs(eventID, sender, args))
             {
                 // The message lists every argument, including the null one, so the log shows which
                 // argument was missing.
-                string paramInfo = string.Format("eventID={0}, class={1}, sender={2}, args={3}", eventID, class1.ToString(), sender, args);
+                string paramInfo = string.Format("eventID={0}, class={1}, sender={2}, args={3}", eventID, eventType.ToString(), sender, args);
                 throw new ApplicationException(Resources.MF_EXCEPTION_MSG + MFPlatform.GetMessage("DRV-BFWUI-99000", paramInfo));
             }
 
@@ -116,7 +116,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
 
                 // Only the parameter map goes on to Forward; sender and args are used only to
                 // build it.
-                Forward(eventID, class1, deliveryArgs.paramMap);
+                Forward(eventID, eventType, deliveryArgs.paramMap);
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         public object Invoke(string name, params object[] args)
         {
             // チェック
-            if (!EventManagerUtil.IsNullArgs(name, args))
+            if (!EventManagerUtil.IsNotNullArgs(name, args))
             {
                 // Formatting args here shows only its array type name, not the individual values.
                 string paramInfo = string.Format("name={0}, args={1}", name, args);
@@ -376,7 +376,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         public void DoProcForward(Registry individualEventRegistry, Hashtable paramMap)
         {
             // individualEventRegistryの内容を設定する。
-            List<Registry> actionList = individualEventRegistry["actions"] as List<Registry>;
+            List<Registry> actionList = individualEventRegistry[EventRegistrar.KEY_ACTIONS] as List<Registry>;
 
             // 個別Event呼び出し
             foreach (Registry action in actionList)
@@ -388,7 +388,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                 Hashtable paramMapNew = CreateParameter(action, paramMapCopy);
 
                 //method実行
-                String path = action["path"].ToString();
+                String path = action[EventRegistrar.KEY_PATH].ToString();
                 // Every action gets its own clone of the event's map, so parameters set by one
                 // action do not leak into the next. The clone is shallow, so the objects inside it
                 // are shared. Invoke calls the handler with this Hashtable as its single argument.
@@ -406,7 +406,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         private Hashtable CreateParameter(Registry individualEventRegistry, Hashtable paramMap)
         {
             // 引数
-            Registry paramRegistry = individualEventRegistry.GetRegistry("param");
+            Registry paramRegistry = individualEventRegistry.GetRegistry(EventRegistrar.KEY_PARAM);
 
             // With no "param" element, the handler receives the cloned map unchanged.
             if (paramRegistry != null)
@@ -451,32 +451,32 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
             Hashtable root = paramMap;
             // "ref:" passes the live object from ViewDataRegistry, so changes the handler makes
             // are visible to everyone holding it.
-            if (paramMapBase.Value.ToString().StartsWith(EventManager.PREFIX_REFERENCE))
+            if (paramMapBase.Value.StartsWith(EventManager.PREFIX_REFERENCE))
             {
-                string viewModelname = paramMapBase.Value.ToString().Substring(EventManager.PREFIX_REFERENCE.Length);
-                root[paramMapBase.Key.ToUpper().ToString()] = MFPlatform.ViewDataRegistry[viewModelname];
+                string viewModelname = paramMapBase.Value.Substring(EventManager.PREFIX_REFERENCE.Length);
+                root[paramMapBase.Key.ToUpper()] = MFPlatform.ViewDataRegistry[viewModelname];
             }
-            else if (paramMapBase.Value.ToString().StartsWith(EventManager.PREFIX_OVERWRITE))
+            else if (paramMapBase.Value.StartsWith(EventManager.PREFIX_OVERWRITE))
             {
-                string viewModelname = paramMapBase.Value.ToString().Substring(EventManager.PREFIX_OVERWRITE.Length);
+                string viewModelname = paramMapBase.Value.Substring(EventManager.PREFIX_OVERWRITE.Length);
                 // "copy_overwrite:" always replaces the entry with a fresh deep copy, which can be
                 // null if the view data is missing.
-                root[paramMapBase.Key.ToUpper().ToString()] = DeepCopyViewdata(viewModelname); 
+                root[paramMapBase.Key.ToUpper()] = DeepCopyViewdata(viewModelname); 
             }
-            else if (paramMapBase.Value.ToString().StartsWith(EventManager.PREFIX_ORIGINAL))
+            else if (paramMapBase.Value.StartsWith(EventManager.PREFIX_ORIGINAL))
             {
-                string viewModelname = paramMapBase.Value.ToString().Substring(EventManager.PREFIX_ORIGINAL.Length);
+                string viewModelname = paramMapBase.Value.Substring(EventManager.PREFIX_ORIGINAL.Length);
                 // "copy_original:" keeps any value already in the map under this key, such as a
                 // Result value passed on from the previous step.
-                if (!root.ContainsKey(paramMapBase.Key.ToUpper().ToString()))
+                if (!root.ContainsKey(paramMapBase.Key.ToUpper()))
                 {
-                    root[paramMapBase.Key.ToUpper().ToString()] = DeepCopyViewdata(viewModelname);
+                    root[paramMapBase.Key.ToUpper()] = DeepCopyViewdata(viewModelname);
                 }
             }
             else
             {
                 // Values with no prefix are stored as plain strings.
-                root[paramMapBase.Key.ToUpper().ToString()] = paramMapBase.Value.ToString();
+                root[paramMapBase.Key.ToUpper()] = paramMapBase.Value;
             }
 
             return paramMap;
@@ -491,9 +491,9 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         {
             // A missing key returns null without throwing. Otherwise the object graph must be
             // marked [Serializable], or BinaryFormatter throws.
-            object resultInvokeHashParam = MFPlatform.ViewDataRegistry[key];
+            object viewModel = MFPlatform.ViewDataRegistry[key];
             object newInstance = null;
-            if (resultInvokeHashParam != null)
+            if (viewModel != null)
             {
                 // 戻り値格納hashMapにキーが設定されているときのみ
                     // 該当のViewModelを戻り値格納hashMapから取得
@@ -501,7 +501,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
 
                 using (System.IO.MemoryStream mstreamSrc = new System.IO.MemoryStream())
                 {
-                    bf.Serialize(mstreamSrc, resultInvokeHashParam);
+                    bf.Serialize(mstreamSrc, viewModel);
 
                     // The bytes are copied into a second stream so deserialization reads them from
                     // position 0.
@@ -527,7 +527,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
             if (resultInvokeHash != null)
             {
                 // 次のStep
-                Registry nextEvent = individualEventRegistry.GetRegistry("forward");
+                Registry nextEvent = individualEventRegistry.GetRegistry(EventRegistrar.KEY_FORWARD);
 
                 if (nextEvent != null)
                 {
@@ -538,13 +538,13 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
                         string resultString = resultInvokeHash[KEY_RESULT].ToString();
 
                         // resultInvokeHash["Result"]の値がnextEventの値に存在するかを確認する。
-                        object strMethodPath = nextEvent[resultString];
+                        object nextEventID = nextEvent[resultString];
                         // The value of "Result" picks a branch under "forward". For example,
                         // Result="OK" with forward/OK="EV2" runs event EV2. A Result with no
                         // matching branch ends the chain.
-                        if (strMethodPath != null)
+                        if (nextEventID != null)
                         {
-                            Registry individualEventRegistryNext = GetEventRegistry(strMethodPath.ToString());
+                            Registry individualEventRegistryNext = GetEventRegistry(nextEventID.ToString());
 
                             // 次のStepを実行
                             if (individualEventRegistryNext != null)
@@ -574,7 +574,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
             {
                 // alias、要するに別なイベントが指定された場合の処理
                 // 指定された別イベントを取得する
-                string alias = eventResult["alias"] as string;
+                string alias = eventResult[EventRegistrar.KEY_ALIAS] as string;
                 if (alias != null)
                 {
                     // Aliases are followed recursively, and there is no guard against loops, so a

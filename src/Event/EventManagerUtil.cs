@@ -21,7 +21,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         {
             // Example: "A.B.C.Type.Method" gives {"A.B.C", "Type", "Method"}; every part but the
             // last two is joined back with dots. A null fullName throws.
-            string[] pathSet = fullName.Split(new char[] { char.Parse(".") });
+            string[] pathSet = fullName.Split(new char[] { '.' });
             if (pathSet.Length < 3)
             {
                 // With fewer than three parts the result is always three empty strings, never a
@@ -51,7 +51,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         /// </summary>
         /// <param name="args">確認するメソッドパラメータ</param>
         /// <returns>確認したメソッドパラメータにNullが含まれていた場合、False</returns>
-        internal static bool IsNullArgs(params object[] args)
+        internal static bool IsNotNullArgs(params object[] args)
         {
             // Returns true only when no element is null; an empty argument list gives true.
             bool ret = true;

@@ -89,21 +89,14 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         /// <param name="filePath">イベント情報が記載されているXml File の Path</param>
         internal void RegistEventMap(string filePath)
         {
-            string message = null;
-            string[] messageValues = null;
-
             // A null path fails before anything is logged or loaded.
-            if (!EventManagerUtil.IsNullArgs(new object[] { filePath }))
+            if (!EventManagerUtil.IsNotNullArgs(filePath))
             {
-                message = string.Format("filePath={0}", filePath);
+                string message = string.Format("filePath={0}", filePath);
                 throw new ApplicationException(Resources.MF_EXCEPTION_MSG + MFPlatform.GetMessage("DRV-BFWUI-99000", message));
             }
 
-            int category = ((int)(MFEnumeration.LogCategory.DebugLog));
-            int eventType = ((int)(System.Diagnostics.TraceEventType.Information));
-            string messageId = "DRV-BFWUI-41000";
-            messageValues = new string[] { filePath };
-            MFPlatform.WriteLogId((MFEnumeration.LogCategory)(category), (System.Diagnostics.TraceEventType)(eventType), messageId, null, messageValues);
+            MFPlatform.WriteLogId(MFEnumeration.LogCategory.DebugLog, TraceEventType.Information, "DRV-BFWUI-41000", null, filePath);
 
             XmlDocument doc = new XmlDocument();
             // With no resolver, external resources referenced by the document are not fetched

@@ -18,10 +18,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
         /// イベントを発生させます。
         /// </summary>
         /// <param name="eventID">発生させるイベントの識別子。</param>
-        /// <param name="class1">イベントの種類（レイヤー、3種類）。</param>
+        /// <param name="eventType">イベントの種類（レイヤー、3種類）。</param>
         /// <param name="sender">発生元。通常はmeilleurの場合AssemblyWindows、smartの場合は上位インスタンス。</param>
         /// <param name="args">イベントの引数。</param>
-        void RaiseEvent(string eventID, MFEnumeration.EventType class1, object sender, System.Windows.RoutedEventArgs args);
+        void RaiseEvent(string eventID, MFEnumeration.EventType eventType, object sender, System.Windows.RoutedEventArgs args);
 
         /// <summary>
         /// イベントスレッドのイベントキューをクリアします。
