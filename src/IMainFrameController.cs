@@ -190,12 +190,12 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         #region プロセス系
 
         /// <summary>
-        /// オプtionalプロセスを開始する
+        /// オプショナルプロセスを開始する
         /// </summary>
         void StartProcesses();
 
         /// <summary>
-        /// オプtionalプロセスを終了させる
+        /// オプショナルプロセスを終了させる
         /// </summary>
         void StopProcesses();
 

@@ -94,7 +94,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 System.Diagnostics.TraceEventType.Information, "DRV-BFWUI-07000", null, themeID);
 
             //テーマフォルダ直下にある*.xamlが取得対象となる
-            DirectoryInfo newTheme = new DirectoryInfo(Utility.MainframeBaseDirectory + THEME_FOLDER + '\\' + themeID);
+            DirectoryInfo newTheme = new DirectoryInfo(Utility.MainframeBaseDirectory + THEME_FOLDER + Utility.CHAR_FOLDER + themeID);
             if (newTheme.Exists)
             {
                 try
@@ -126,7 +126,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         private void SetTheme(DirectoryInfo themeDir)
         {
             // Collects the dictionaries merged for the new theme so a partial load can be undone.
-            Collection<ResourceDictionary> stopThemeUIs = new Collection<ResourceDictionary>();
+            Collection<ResourceDictionary> stopThemeRDs = new Collection<ResourceDictionary>();
 
             //現在のテーマをクリア
             foreach (ResourceDictionary rd in currentThemeRDs)
@@ -146,7 +146,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     // ResourceDictionary adds nothing.
                     if (mergedCount < targetResources.MergedDictionaries.Count)
                     {
-                        stopThemeUIs.Add(targetResources.MergedDictionaries[targetResources.MergedDictionaries.Count - 1]);
+                        stopThemeRDs.Add(targetResources.MergedDictionaries[targetResources.MergedDictionaries.Count - 1]);
                     }
                 }
                 catch (Exception ex)
@@ -154,7 +154,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                     //途中で失敗した場合はロールバックする
                     try
                     {
-                        RollbackTheme(stopThemeUIs);
+                        RollbackTheme(stopThemeRDs);
                     }
                     catch (Exception rollbackEx)
                     {
@@ -170,7 +170,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
             // The current theme is updated only after every file has loaded; an empty folder still
             // counts as a theme with no dictionaries.
             currentThemeID = themeDir.Name;
-            currentThemeRDs = stopThemeUIs;
+            currentThemeRDs = stopThemeRDs;
         }
 
         /// <summary>
@@ -198,17 +198,13 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         {
             // Removes the partially applied dictionaries, then re-merges the previous theme so the
             // target returns to its prior state.
-            ResourceDictionary rd;
-
-            foreach (ResourceDictionary loaded_rd in stopThemeRDs)
+            foreach (ResourceDictionary rd in stopThemeRDs)
             {
-                rd = loaded_rd;
                 targetResources.MergedDictionaries.Remove(rd);
             }
 
-            foreach (ResourceDictionary current_rd in currentThemeRDs)
+            foreach (ResourceDictionary rd in currentThemeRDs)
             {
-                rd = current_rd;
                 targetResources.MergedDictionaries.Add(rd);
             }
         }

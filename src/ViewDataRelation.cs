@@ -205,10 +205,10 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         }
 
         /// <summary>
-        /// Create the relations possessed by a ViewDataRegistry in the tr acing of a link.
-        /// All the relation which contains the link as for the relation grouping it is created notwith
-        /// tanding the inside of the grouping of xml.
-        /// This method uses the revolution method.
+        /// Create the relations possessed by a ViewDataRegistry in the tracing of a link.
+        /// All the relation which contains the link as for the relation grouping it is created
+        /// notwithstanding the inside of the grouping of xml.
+        /// This method uses recursion.
         /// </summary>
         internal void CreateAllRelations()
         {

@@ -22,7 +22,6 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core.Event
 		{
             // The default constructor leaves the event ID, sender and arguments null and the class
             // at EventLogicEvent.
-            this._exitAction = null;
 		}
 
 		/// <summary>
