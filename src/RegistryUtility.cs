@@ -177,6 +177,16 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
         }
 
         /// <summary>
+        /// 指定された型の初期値を生成する。配列型は空の配列、それ以外は引数なしコンストラクタで生成する。
+        /// </summary>
+        /// <param name="type">生成する型</param>
+        /// <returns>生成したオブジェクト</returns>
+        public static object CreateInstance(Type type)
+        {
+            return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+        }
+
+        /// <summary>
         /// アセンブリ名とクラス名から型を取得する。
         /// </summary>
         /// <param name="asm">アセンブリ名</param>

@@ -232,7 +232,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                      }
                      else
                      {
-                         value = _type.IsArray ? Array.CreateInstance(_type.GetElementType(), 0) : Activator.CreateInstance(_type);
+                         value = RegistryUtility.CreateInstance(_type);
                      }
                  }
                  return RegistryUtility.Serialize(value);
@@ -324,7 +324,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 }
                 // Every declared type other than an array, which starts empty, must have a public
                 // parameterless constructor, since its default value is created here.
-                _value = _type.IsArray ? Array.CreateInstance(_type.GetElementType(), 0) : Activator.CreateInstance(_type);
+                _value = RegistryUtility.CreateInstance(_type);
 
 
                 if (_value is INotifyPropertyChanged)

@@ -152,7 +152,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 {
                     // An array type becomes an empty array. Any other declared type without a
                     // parameterless constructor throws here, and that fails the whole backup.
-                    value = vd.Types[key].IsArray ? Array.CreateInstance(vd.Types[key].GetElementType(), 0) : Activator.CreateInstance(vd.Types[key]);
+                    value = RegistryUtility.CreateInstance(vd.Types[key]);
                 }
             }
             //シリアライズ

@@ -566,7 +566,7 @@ namespace MIVELIA.DrView.BFW.Mainframe.Core
                 // The class needs a public parameterless constructor; an array type starts as an
                 // empty array. Its property changes are subscribed so that a nested change also
                 // copies the item to its relations.
-                object obj = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : System.Activator.CreateInstance(type);
+                object obj = RegistryUtility.CreateInstance(type);
                 if (obj is INotifyPropertyChanged)
                 {
                     INotifyPropertyChanged npc = (INotifyPropertyChanged)obj;
